@@ -31,12 +31,11 @@ namespace RALRORIO.Effects.Noise
             effect = Content.Load<Effect>("Noise");
         }
         /// <summary>
-        /// True only while the key is down in both this update and the previous one, so a held key
-        /// fires on every update after the first.
+        /// True when the key is down in this update and was up in the previous one.
         /// </summary>
         private bool IsKeyPress(Keys key)
         {
-            return currentKeyState.IsKeyDown(key) && previousKeyState.IsKeyDown(key);
+            return currentKeyState.IsKeyDown(key) && previousKeyState.IsKeyUp(key);
         }
         private void HandleInput()
         {

@@ -21,7 +21,7 @@ namespace RALRORIO.Effects.Noise
         public QuadFiller(GraphicsDevice graphicsDevice)
         {
             this.graphicsDevice = graphicsDevice;
-            declaration = new VertexDeclaration(graphicsDevice, VertexPositionTexture.VertexElements);
+            declaration = new VertexDeclaration(VertexPositionTexture.VertexDeclaration.GetVertexElements());
         }
         /// <summary>
         /// Releases only the vertex declaration; the device belongs to the caller.
@@ -32,33 +32,32 @@ namespace RALRORIO.Effects.Noise
         }
         public void Fill(Effect effect)
         {
-            effect.Begin();
             foreach (var pass in effect.CurrentTechnique.Passes)
             {
-                pass.Begin();
+                pass.Apply();
                 Fill();
-                pass.End();
             }
-            effect.End();
         }
         public void Fill()
         {
-            graphicsDevice.VertexDeclaration = declaration;
-            graphicsDevice.DrawUserPrimitives(PrimitiveType.TriangleStrip, vertices, 0, 2);
+            graphicsDevice.DrawUserPrimitives(PrimitiveType.TriangleStrip, vertices, 0, 2, declaration);
         }
         /// <summary>
         /// Saves device state around the effect so the caller's render states survive this draw.
         /// </summary>
         public void Fill(Effect effect, float x0, float y0, float x1, float y1)
         {
-            effect.Begin(SaveStateMode.SaveState);
+            var blendState = graphicsDevice.BlendState;
+            var depthStencilState = graphicsDevice.DepthStencilState;
+            var rasterizerState = graphicsDevice.RasterizerState;
             foreach (var pass in effect.CurrentTechnique.Passes)
             {
-                pass.Begin();
+                pass.Apply();
                 Fill(x0, y0, x1, y1);
-                pass.End();
             }
-            effect.End();
+            graphicsDevice.BlendState = blendState;
+            graphicsDevice.DepthStencilState = depthStencilState;
+            graphicsDevice.RasterizerState = rasterizerState;
         }
         /// <summary>
         /// Corners are in clip space with y1 at the top; vertex order and texture mapping follow
@@ -73,8 +72,7 @@ namespace RALRORIO.Effects.Noise
                 new VertexPositionTexture(new Vector3(x0, y0, 0), new Vector2(0, 1)),
                 new VertexPositionTexture(new Vector3(x1, y0, 0), new Vector2(1, 1))
             };
-            graphicsDevice.VertexDeclaration = declaration;
-            graphicsDevice.DrawUserPrimitives(PrimitiveType.TriangleStrip, vertices, 0, 2);
+            graphicsDevice.DrawUserPrimitives(PrimitiveType.TriangleStrip, vertices, 0, 2, declaration);
         }
    }
 }
