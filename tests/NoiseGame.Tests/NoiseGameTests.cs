@@ -54,8 +54,8 @@ namespace RALRORIO.Effects.Noise.Tests
         public void EachKeyBringsItsStyle()
         {
             using var game = new Probe();
-            AssertFire(game.Press(Keys.F));
             Assert.Contains(game.Press(Keys.S), p => p.B > p.R);
+            AssertFire(game.Press(Keys.F));
             var atlas = game.Press(Keys.A);
             Assert.Contains(atlas, p => p.B > p.R + 100 && p.B > p.G);
             Assert.Contains(atlas, p => p.G > p.R && p.G > p.B + 50);
