@@ -33,7 +33,7 @@ namespace EffectCompiler
             Write("MGFX".ToCharArray(), (byte)10, (byte)0, source.GetHashCode(), 1, "_Global");
             Write((short)compiled.Max(c => (int?)c.Reflection["ubos"]?[0]["block_size"] ?? 0), globals.Count);
             for (var i = 0; i < globals.Count; i++)
-                Write(i, (ushort)(int)globals[i]["offset"]);
+                Write(i, (ushort)globals[i]["offset"]);
             Write(shaders.Count);
             foreach (var ((isVertex, entry), (glsl, reflection)) in shaders.Zip(compiled))
             {
